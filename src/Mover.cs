@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty behaviour; Start does nothing.
+/// </summary>
+public class Mover : MonoBehaviour
+{
+    void Start()
+    {
+    }
+}
