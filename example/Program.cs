@@ -22,7 +22,7 @@ while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
         case "seed" when words.Length == 2 && int.TryParse(words[1], out var seed):
             UnityEngine.Random.InitState(seed);
             break;
-        case "click" when words.Length <= 3 && Click(words[1], words.Skip(2).ToArray()):
+        case "click" when words.Length is 2 or 3 && Click(words[1], words.Skip(2).ToArray()):
             break;
         case "frames" when words.Length >= 2 && int.TryParse(words[1], out var count) && Hold(words.Skip(2), out var axes, out var pressed):
             for (int i = 0; i < count && !Host.QuitRequested; i++)

@@ -40,8 +40,6 @@ namespace UnityEngine
         readonly Vector3[] positions = new Vector3[2];
 
         public void SetPosition(int index, Vector3 position) => positions[index] = position;
-
-        public Vector3 GetPosition(int index) => positions[index];
     }
 
     public class ParticleSystemRenderer : Renderer
@@ -97,8 +95,6 @@ namespace UnityEngine
         public void SetBool(string name, bool value) => parameters[name] = value;
 
         public int GetInteger(string name) => parameters.TryGetValue(name, out var value) ? (int)value : 0;
-
-        public bool GetBool(string name) => parameters.TryGetValue(name, out var value) && (bool)value;
     }
 
     public class AudioSource : Behaviour
