@@ -119,7 +119,7 @@ namespace UnityEngine
         {
             var component = (T)Activator.CreateInstance(typeof(T));
             Attach(component);
-            if (component is MonoBehaviour behaviour && activeInHierarchy)
+            if (component is MonoBehaviour behaviour)
             {
                 Host.Activate(behaviour);
             }
