@@ -203,7 +203,7 @@ namespace UnityEngine
                 Host.changes += _enabled == value ? 0 : 1;
                 _enabled = value;
                 notified &= value;
-                if (value && awoken && this is MonoBehaviour behaviour && gameObject.activeInHierarchy)
+                if (value && awoken && this is MonoBehaviour behaviour)
                 {
                     Host.Activate(behaviour);
                 }

@@ -76,15 +76,6 @@ namespace UnityEngine
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
-
-        internal bool InQueries
-        {
-            get
-            {
-                var body = attachedRigidbody;
-                return enabled && gameObject.IsLive && gameObject.activeInHierarchy && (body == null || body.simulated);
-            }
-        }
     }
 
     public class BoxCollider2D : Collider2D
@@ -160,8 +151,7 @@ namespace UnityEngine
         {
             var active = Physics2D.Active();
             var others = active.Where(c => c.body != this && contactFilter.Accepts(c.collider)).ToList();
-            var hits = active.Where(c => c.body == this && !c.collider.isTrigger)
-                .SelectMany(own => Physics2D.Sweep(own.bounds, direction.normalized, distance, others));
+            var hits = Physics2D.SolidBoxes(this, active).SelectMany(own => Physics2D.Sweep(own, direction.normalized, distance, others));
             return Physics2D.Fill(hits, results);
         }
     }
@@ -192,8 +182,11 @@ namespace UnityEngine
             if (activeAt != (Host.changes, Host.moves))
             {
                 colliders.RemoveAll(c => c.IsDestroyed);
-                active = colliders.Where(c => c.InQueries)
-                    .Select(c => new Entry { collider = c, bounds = c.bounds, body = c.attachedRigidbody })
+                // A disabled collider, one on an inactive object and one whose body isn't simulated are left out.
+                active = colliders.Where(c => c.enabled && c.gameObject.IsLive && c.gameObject.activeInHierarchy)
+                    .Select(c => (collider: c, body: c.attachedRigidbody))
+                    .Where(c => c.body == null || c.body.simulated)
+                    .Select(c => new Entry { collider = c.collider, bounds = c.collider.bounds, body = c.body })
                     .ToList();
                 activeAt = (Host.changes, Host.moves); 
             }
@@ -214,6 +207,12 @@ namespace UnityEngine
 
         public static int Raycast(Vector2 origin, Vector2 direction, ContactFilter2D contactFilter, RaycastHit2D[] results, float distance) =>
             Fill(Sweep(new Bounds(origin, Vector3.zero), direction.normalized, distance, Active().Where(c => contactFilter.Accepts(c.collider))), results);
+
+        /// <summary>
+        /// The world boxes of the body's own solid colliders.
+        /// </summary>
+        internal static IEnumerable<Bounds> SolidBoxes(Rigidbody2D body, List<Entry> active) =>
+            active.Where(c => c.body == body && !c.collider.isTrigger).Select(c => c.bounds);
 
         internal static int Fill(IEnumerable<RaycastHit2D> hits, RaycastHit2D[] results)
         {
@@ -344,7 +343,7 @@ namespace UnityEngine
             }
             var direction = move / distance;
             var all = Active();
-            var own = all.Where(c => c.body == body && !c.collider.isTrigger).Select(c => c.bounds).ToList();
+            var own = SolidBoxes(body, all).ToList();
             var allowed = distance;
             // A collider that the body already overlaps doesn't hold it.
             foreach (var other in all.Where(c => !c.collider.isTrigger && c.body != body))
