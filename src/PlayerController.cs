@@ -63,6 +63,9 @@ public class PlayerController : MonoBehaviour {
     private int _stance;
     private float _xDirection = 1f;
     private float actualFacing;
+    // Turns of the held block seen in Update, kept for the next physics step's animation.
+    private bool _turningCCW;
+    private bool _turningCW;
 
     // Player Stance Enum
     private enum Stance {
@@ -184,13 +187,15 @@ public class PlayerController : MonoBehaviour {
 
 
         if(_heldBlock != null) {
-            // Q and E rotate a held block by 90 degrees about Z; the same keys also trigger the
+            // Q and E rotate a held block by 90 degrees about Z; the same turns also trigger the
             // turning animations in UpdateAnimation.
             if(Input.GetKeyDown(KeyCode.Q)) {
                 _heldBlock.transform.rotation = Quaternion.Euler(0, 0, _heldBlock.transform.rotation.eulerAngles.z - 90);
+                _turningCCW = true;
             }
             if(Input.GetKeyDown(KeyCode.E)) {
                 _heldBlock.transform.rotation = Quaternion.Euler(0, 0, _heldBlock.transform.rotation.eulerAngles.z + 90);
+                _turningCW = true;
             }
         }
 
@@ -238,7 +243,8 @@ public class PlayerController : MonoBehaviour {
 
         // Jump speed from v = sqrt(2gh): with g = 9.81 and jumpHeight 2.5 this gives about 7.0
         // units per second.
-        if(Input.GetButtonDown("Jump") && CanJump) {
+        bool jumped = Input.GetButtonDown("Jump") && CanJump;
+        if(jumped) {
             _velocity.y = Mathf.Sqrt(2.0f * jumpHeight * Mathf.Abs(Physics2D.gravity.y));
             _climbing = false;
         }
@@ -247,8 +253,9 @@ public class PlayerController : MonoBehaviour {
             var verticalInput = Input.GetAxis("Vertical");
             bool verticalInputPresent = Mathf.Abs(verticalInput) > 0.01f;
 
-            // Once climbing, the player stays climbing until leaving all ladders or jumping.
-            if(!_climbing) {
+            // Once climbing, the player stays climbing until leaving all ladders or jumping; the
+            // frame of a jump starts no climb, so held vertical input does not cancel the jump.
+            if(!_climbing && !jumped) {
                 // On the ground only pressing up starts a climb, so pressing down at a ladder's
                 // foot does not.
                 if(_grounded)
@@ -334,12 +341,12 @@ public class PlayerController : MonoBehaviour {
             _animators[i].SetBool("CarryingBlock", _heldBlock != null);
 
             if(_heldBlock != null) {
-                if(Input.GetKeyDown(KeyCode.Q)) {
+                if(_turningCCW) {
                     _animators[i].Play("CharaHat_TurningCCW");
                     _animators[i].Play("CharaTorso_TurningCCW");
                     _animators[i].Play("CharaLegs_TurningCCW");
                 }
-                if(Input.GetKeyDown(KeyCode.E)) {
+                if(_turningCW) {
                     _animators[i].Play("CharaHat_TurningCW");
                     _animators[i].Play("CharaTorso_TurningCW");
                     _animators[i].Play("CharaLegs_TurningCW");
@@ -352,6 +359,8 @@ public class PlayerController : MonoBehaviour {
                 _animators[i].speed = 1;
             }
         }
+        _turningCCW = false;
+        _turningCW = false;
     }
 
     private enum MoveMode { MoveX = 0, MoveY = 1 };

@@ -121,6 +121,9 @@ public class JobTests
         Assert.Equal(0.7f, y, 2);
         Play.Frames(20);
         Assert.Equal(y, Play.Player.transform.position.y, 3);
+        Play.Frames(1, 0, 1, "Jump");
+        Play.Frames(1, vertical: 1);
+        Assert.True(Play.Player.transform.position.y > y + 0.1f);
         Play.Frames(150, vertical: 1);
         Assert.Equal(3, Play.Player.transform.position.y, 2);
     }
