@@ -103,7 +103,7 @@ public static class Scenes
         Drawn(Make("Cloud B", clouds, -1));
         var hills = Make("Hills", null, 0, -1, 5);
         hills.AddComponent<ParallaxChildren>();
-        Drawn(Make("Far Hills", hills, 0, 0, 2));
+        Drawn(Make("Far Hills", hills, 4, 1, 2));
         Drawn(Make("Near Hills", hills, 0, 0, 1));
         var balloon = Make("Balloon", null, 6, 5);
         var sine = balloon.AddComponent<Sine>();

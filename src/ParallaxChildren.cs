@@ -24,9 +24,12 @@ public class ParallaxChildren : PositionStorer
                 Vector3 movement = Camera.main.transform.position - referencePosition;
 
                 // Larger z makes horizontal drift smaller but vertical drift larger; a camera
-                // shift of 20 at z 2 gives x -1 and y 2.
-                child.transform.localPosition = new Vector3(-movement.x / 10 / distance, movement.y / 10 * distance, distance);
+                // shift of 20 at z 2 moves the child by x -1 and y 2 from where it was placed.
+                child.transform.localPosition += new Vector3(-movement.x / 10 / distance, movement.y / 10 * distance, 0);
             }
         }
+
+        // Each frame adds the drift of the camera's move since the last one.
+        referencePosition = Camera.main.transform.position;
     }
 }

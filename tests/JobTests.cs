@@ -234,6 +234,7 @@ public class JobTests
         Play.Frames(50, horizontal: 1);
         var after = watched.Select(w => (w.transform.position, w.transform.rotation.eulerAngles.z)).ToList();
         Assert.All(before.Zip(after), pair => Assert.NotEqual(pair.First, pair.Second));
-        Assert.Equal(-(Play.Player.transform.position.x + 22) / 10 / 2, Play.Find("Far Hills").transform.localPosition.x, 3);
+        Assert.Equal(4 - (Play.Player.transform.position.x + 22) / 10 / 2, Play.Find("Far Hills").transform.localPosition.x, 3);
+        Assert.Equal(1, Play.Find("Far Hills").transform.localPosition.y, 3);
     }
 }
