@@ -30,7 +30,8 @@ public class BlockSpawner : MonoBehaviour
 
             // The child gets the ladder layer before Ladder is added, and Ladder's Awake adds a 1
             // by 4 trigger to it.
-            GameObject _trigger = Object.Instantiate(new GameObject(), _ladder.transform);
+            GameObject _trigger = new GameObject();
+            _trigger.transform.SetParent(_ladder.transform, false);
             _trigger.layer = Shape.LadderLayer;
             _trigger.AddComponent<Ladder>().enabled = true;
         }

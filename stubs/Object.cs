@@ -307,15 +307,18 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Keeps the world position and rotation.
+        /// Keeps the world position and rotation, or else the local ones.
         /// </summary>
-        public void SetParent(Transform newParent)
+        public void SetParent(Transform newParent, bool worldPositionStays = true)
         {
             var worldPosition = position;
             var worldRotation = rotation;
             Attach(newParent);
-            position = worldPosition;
-            rotation = worldRotation;
+            if (worldPositionStays)
+            {
+                position = worldPosition;
+                rotation = worldRotation;
+            }
         }
 
         internal void Attach(Transform newParent)
