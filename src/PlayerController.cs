@@ -119,17 +119,17 @@ public class PlayerController : MonoBehaviour {
         pewTimer += Time.deltaTime;
         // Mirrors the muzzle flash to the facing side; with no horizontal input it keeps its last
         // side.
-        Vector3 screwPosition = muzzleFlash.transform.localPosition;
+        Vector3 muzzlePosition = muzzleFlash.transform.localPosition;
         if(_xDirection > 0) {
-            screwPosition.x = Mathf.Abs(screwPosition.x);
+            muzzlePosition.x = Mathf.Abs(muzzlePosition.x);
         } else if(_xDirection < 0) {
-            screwPosition.x = -Mathf.Abs(screwPosition.x);
+            muzzlePosition.x = -Mathf.Abs(muzzlePosition.x);
         }
-        muzzleFlash.transform.localPosition = screwPosition;
+        muzzleFlash.transform.localPosition = muzzlePosition;
         // pewTimer keeps growing between shots, so the first shot after a long pause fires at
         // once.
         if(pewTimer >= pewWait && Input.GetButtonDown("Fire2")) {
-            PewResearchCenter();
+            Shoot();
             pewTimer = 0;
         }
     }
@@ -138,7 +138,7 @@ public class PlayerController : MonoBehaviour {
     /// Fires straight up from a point beside the body and destroys the first UFO hit within 100
     /// units.
     /// </summary>
-    void PewResearchCenter() {
+    void Shoot() {
         // Flash, shooting animation and sound only play with empty hands, but the raycast below
         // runs either way.
         if(!_heldBlock) {
@@ -302,8 +302,8 @@ public class PlayerController : MonoBehaviour {
         // X is resolved before Y so wall hits do not cancel the vertical fall, and vice versa.
         MoveX(nextMovement);
 
-        var moveAlongGround = Vector2.up * deltaPosition.y;
-        MoveY(moveAlongGround);
+        var verticalMovement = Vector2.up * deltaPosition.y;
+        MoveY(verticalMovement);
 
         UpdateAnimation();
 
@@ -402,16 +402,16 @@ public class PlayerController : MonoBehaviour {
             var count = _rigidBody.Cast(move, _contactFilter, _hits, distance + shellRadius);
             // Solid hits are copied out before the semi-solid cast overwrites the shared _hits
             // buffer.
-            var countResult = _hits.Take(count).ToArray();
-            var countVerticalResult = _rigidBody.Cast(move, _verticalFilter, _hits, distance + shellRadius);
+            var solidHits = _hits.Take(count).ToArray();
+            var semiSolidCount = _rigidBody.Cast(move, _verticalFilter, _hits, distance + shellRadius);
 
             var playerBottom = _collider.bounds.min.y;
 
             // Semi-solid platforms only count when their surface faces up and lies wholly below
             // the player's feet, so the player can jump up through them.
-            var test = _hits.Take(countVerticalResult).Where(rch => rch.normal.y > 0 && rch.collider.bounds.max.y < playerBottom).ToArray();
+            var semiSolidHits = _hits.Take(semiSolidCount).Where(rch => rch.normal.y > 0 && rch.collider.bounds.max.y < playerBottom).ToArray();
 
-            foreach(var hit in countResult.Union(test).ToArray()) {
+            foreach(var hit in solidHits.Union(semiSolidHits).ToArray()) {
                 var currentNormal = hit.normal;
 
                 // A hit counts as ground when its normal's Y exceeds minGroudNormalY; the default
