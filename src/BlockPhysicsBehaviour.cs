@@ -108,14 +108,14 @@ public class BlockPhysicsBehaviour : BlockBehaviour
                 // The probe is a 0.25-unit-thick strip on the top edge, with zero cast distance,
                 // so it is a pure overlap test.
                 Vector2 size = new Vector2(collider.bounds.size.x, 0.25f);
-                var rayCasts = Physics2D.BoxCastAll(position, size, 0, Vector2.up, 0).Where(rch => !rch.collider.isTrigger);
+                var aboveHits = Physics2D.BoxCastAll(position, size, 0, Vector2.up, 0).Where(rch => !rch.collider.isTrigger);
 
                 // Anything other than this block itself counts as occupying.
                 if (!hasBeenOccupied)
-                    hasBeenOccupied = rayCasts.Where(rch => rch.transform != transform && rch.transform.GetComponent<BlockBehaviour>() != null).Count() > 0;
+                    hasBeenOccupied = aboveHits.Where(rch => rch.transform != transform && rch.transform.GetComponent<BlockBehaviour>() != null).Count() > 0;
 
                 // Check if stepping steppable
-                if (rayCasts.Where(rch => rch.transform.GetComponent<BlockBehaviour>() != null && rch.collider != collider).Count() > 0)
+                if (aboveHits.Where(rch => rch.transform.GetComponent<BlockBehaviour>() != null && rch.collider != collider).Count() > 0)
                 {
                     // Stepping turns off when another collider, even one from the same block, lies
                     // on top of this collider.
@@ -129,10 +129,10 @@ public class BlockPhysicsBehaviour : BlockBehaviour
                 // Detect on ground.
                 if (!hasBeenGrounded)
                 {
-                    var rayCasts2 = Physics2D.BoxCastAll((Vector2)collider.bounds.center - new Vector2(0, extentAdjustment), size, 0, Vector2.down, 0)
+                    var groundHits = Physics2D.BoxCastAll((Vector2)collider.bounds.center - new Vector2(0, extentAdjustment), size, 0, Vector2.down, 0)
                         .Where(rch => !rch.collider.isTrigger && rch.transform != transform && rch.transform.GetComponent<BlockBehaviour>() != null);
 
-                    if (rayCasts2.Count() > 0)
+                    if (groundHits.Count() > 0)
                     {
                         hasBeenGrounded = true;
                     }
@@ -143,9 +143,9 @@ public class BlockPhysicsBehaviour : BlockBehaviour
             // one.
             if (!hasBeenCoreOverlapping)
             {
-                var ryCasts3 = Physics2D.BoxCastAll(collider.bounds.center, collider.bounds.size, 0, Vector2.zero, 0);
+                var overlapHits = Physics2D.BoxCastAll(collider.bounds.center, collider.bounds.size, 0, Vector2.zero, 0);
 
-                hasBeenCoreOverlapping = ryCasts3
+                hasBeenCoreOverlapping = overlapHits
                         .Where(rch => !rch.collider.isTrigger && rch.transform != transform && rch.transform.GetComponent<BlockBehaviour>() != null)
                         .Count() > 0;
             }
