@@ -152,12 +152,12 @@ public static class Shape
             }
         }
 
-        var collider = block.AddComponent<Rigidbody2D>();
-        collider.collisionDetectionMode = CollisionDetectionMode2D.Continuous;
-        collider.sharedMaterial = Shape.physicsMaterial;
+        var rigidBody = block.AddComponent<Rigidbody2D>();
+        rigidBody.collisionDetectionMode = CollisionDetectionMode2D.Continuous;
+        rigidBody.sharedMaterial = Shape.physicsMaterial;
         // Rotation is frozen so blocks turn only when the player rotates them.
-        collider.mass = 0f;
-        collider.freezeRotation = true;
+        rigidBody.mass = 0f;
+        rigidBody.freezeRotation = true;
 
         block.AddComponent<BlockPhysicsBehaviour>();
 

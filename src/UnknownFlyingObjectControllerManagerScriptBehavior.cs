@@ -162,9 +162,9 @@ public class UnknownFlyingObjectControllerManagerScriptBehavior : MonoBehaviour
         }
 
         // The effect object is destroyed after 2 seconds, separately from the UFO.
-        var explosedosi = Instantiate(explosidosi, transform.position, Quaternion.identity);
-        explosedosi.GetComponent<ParticleSystem>().Play();
-        Destroy(explosedosi, 2);
+        var explosion = Instantiate(explosidosi, transform.position, Quaternion.identity);
+        explosion.GetComponent<ParticleSystem>().Play();
+        Destroy(explosion, 2);
 
         Destroy(transform.parent.gameObject);
     }
