@@ -41,7 +41,7 @@ public static class Scenes
         Make("Ground", null, -3, -3).AddComponent<BoxCollider2D>().size = new Vector2(50, 2);
 
         var player = Make("Player", null, -22, -1);
-        player.layer = LayerMask.NameToLayer(Shape.PlayerLayerName);
+        player.layer = Shape.PlayerLayer;
         player.AddComponent<Rigidbody2D>().isKinematic = true;
         player.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 1.8f);
         var controller = player.AddComponent<PlayerController>();
